@@ -1,0 +1,48 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace Obberen.Util.Clipboard
+{
+  public static class ClipboardEx
+  {
+    [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
+    internal static extern IntPtr GetForegroundWindow();
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
+    internal static extern IntPtr GetActiveWindow();
+
+    /// <summary>
+    /// Copy highlighted text to the Clipboard.
+    /// </summary>
+    /// <returns>Clipboard text.</returns>
+    public static string CopyHighlighted()
+    {
+      try
+      {
+        string res = "";
+        Thread.Sleep(500);
+        HotkeyController.DisableHotkeys = true;
+        Utilities.WriteKeyboard(17, true);
+        Thread.Sleep(100);
+        Utilities.WriteKeyboard(67, true);
+        Thread.Sleep(100);
+        Utilities.WriteKeyboardChar(GetActiveWindow(), 3);
+        Thread.Sleep(100);
+        Utilities.WriteKeyboard(17, false);
+        Thread.Sleep(100);
+        Utilities.WriteKeyboard(67, false);
+        Thread.Sleep(100);
+        res = System.Windows.Forms.Clipboard.GetText();
+        HotkeyController.DisableHotkeys = false;
+        return res;
+      }
+      catch (Exception e)
+      {
+        CrashLog.WriteLog(e);
+        return string.Empty;
+      }
+    }
+  }
+}
