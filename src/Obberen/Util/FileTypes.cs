@@ -1,0 +1,11 @@
+namespace Obberen.Util
+{
+    /// <summary>
+    /// The kind of file dialog FileHelpers.GetFilename shows.
+    /// </summary>
+    enum FileTypes
+    {
+        Save,
+        Open,
+    }
+}
