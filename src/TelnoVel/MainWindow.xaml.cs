@@ -1114,6 +1114,7 @@ namespace TelnoVel
                     hotKeyController.Load(loadFile);
                     lastSavedProfile = loadFile;
                     setLastSaved(loadFile);
+                    setLoadedProfile();
                     FileHistory.Push(loadFile);
                     refreshFileHistory();
                     MessageBox.Show("Profile Loaded.", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
