@@ -34,8 +34,6 @@ namespace TelnoVel
                 System.Environment.Exit(-1);
             }
 
-            //Initiate error logging system
-            CrashLog.Init();
             // Catches errors on non-UI threads, which DispatcherUnhandledException does not see.
             AppDomain.CurrentDomain.UnhandledException +=
                 new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
@@ -73,6 +71,9 @@ namespace TelnoVel
                 //create sample profile
                 File.Copy(System.Windows.Forms.Application.StartupPath + @"\Default.sshk", Constants.DefaultProfileLocation);
             }
+
+            //Initiate error logging system, once its folder exists
+            CrashLog.Init();
 
             base.OnStartup(e);
         }
