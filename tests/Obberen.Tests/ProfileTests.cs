@@ -42,5 +42,15 @@ namespace Obberen.Tests
             Assert.Equal(Describe(saved), Describe(loaded));
             File.Delete(file);
         }
+
+        [Fact]
+        public void ShippedDefaultProfileLoadsEmptyInPlaceOfTheCurrentOne()
+        {
+            var controller = NewProfile();
+
+            controller.Load(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Default.sshk"));
+
+            Assert.Empty(controller.HotKeys);
+        }
     }
 }
