@@ -57,7 +57,7 @@ namespace Obberen.Util
                 return found;
             }
 
-            [DllImport("user32.dll")]
+            [DllImport("user32.dll", CharSet = CharSet.Unicode)]
             private static extern int ToUnicodeEx(uint virtualKey, uint scanCode, byte[] keyState,
                 [Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] char[] buffer, int bufferSize, uint flags, IntPtr layout);
 
