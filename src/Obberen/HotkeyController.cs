@@ -76,7 +76,7 @@ namespace Obberen
 
           var len = reader.ReadInt32();
           var urls = new List<HotkeyURL>();
-          do
+          while (len-- > 0)
           {
             var name2 = reader.ReadString();
             var url = reader.ReadString();
@@ -84,7 +84,7 @@ namespace Obberen
             var hurl = new HotkeyURL(name2, url);
             urls.Add(hurl);
 
-          }while (--len > 0);
+          }
 
           var hk = new HotKey(key, name, urls.ToArray());
 

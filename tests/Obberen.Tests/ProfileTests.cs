@@ -33,6 +33,7 @@ namespace Obberen.Tests
         public void SavedProfileLoadsIntoANewControllerUnchanged()
         {
             var saved = NewProfile();
+            saved.HotKeys.Insert(0, new HotKey(new NiceKey(Keys.E), "No sites yet", new HotkeyURL[0]));
             string file = Path.GetTempFileName();
             saved.Save(file);
 
