@@ -2,12 +2,14 @@
  * Stand-in for the Windows API (user32.dll and kernel32.dll), which Linux does not have. It
  * serves the calls that the program makes when it runs under Mono here: the keyboard hook chain
  * (no keyboard reaches it, so only the program's own calls run through it), a US keyboard
- * layout, an in-memory clipboard and global memory over malloc. The Makefile builds it into
- * libuser32.so and libkernel32.so, the names Mono loads for "user32.dll" and "kernel32.dll".
+ * layout, an in-memory clipboard with registered format names and global memory over malloc.
+ * The Makefile builds it into libuser32.so and libkernel32.so, the names Mono loads for
+ * "user32.dll" and "kernel32.dll".
  */
 #include <dlfcn.h>
 #include <stdint.h>
 #include <stdlib.h>
+#include <string.h>
 
 typedef int BOOL;
 typedef uint16_t WCHAR;
@@ -217,8 +219,43 @@ unsigned EnumClipboardFormats(unsigned format)
     return 0;
 }
 
-/* No format is registered by name here, so none has a name to give. */
+/* Registered formats: each new name gets the next number from 0xC000, as in Windows. */
+#define FIRST_REGISTERED 0xC000
+static WCHAR *names[MAX_FORMATS];
+static int nameCount;
+
+static size_t length(const WCHAR *s)
+{
+    size_t n = 0;
+    while (s[n])
+        n++;
+    return n;
+}
+
+unsigned RegisterClipboardFormatW(const WCHAR *name)
+{
+    size_t n;
+    if (!name || !(n = length(name)))
+        return 0;
+    for (int i = 0; i < nameCount; i++) {
+        if (length(names[i]) == n && !memcmp(names[i], name, n * sizeof *name))
+            return FIRST_REGISTERED + i;
+    }
+    if (nameCount == MAX_FORMATS || !(names[nameCount] = malloc((n + 1) * sizeof *name)))
+        return 0;
+    memcpy(names[nameCount], name, (n + 1) * sizeof *name);
+    return FIRST_REGISTERED + nameCount++;
+}
+
+/* Copies at most max - 1 characters and a terminating 0; returns the count copied. */
 int GetClipboardFormatNameW(unsigned format, WCHAR *name, int max)
 {
-    return 0;
+    if (format < FIRST_REGISTERED || format - FIRST_REGISTERED >= (unsigned)nameCount || max < 1)
+        return 0;
+    size_t n = length(names[format - FIRST_REGISTERED]);
+    if (n > (size_t)max - 1)
+        n = max - 1;
+    memcpy(name, names[format - FIRST_REGISTERED], n * sizeof *name);
+    name[n] = 0;
+    return n;
 }

@@ -32,5 +32,19 @@ namespace Obberen.Tests
             Assert.Equal(describe(clips), describe(ClipboardHelper.GetClipboard()));
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void SnapshotFromAnEarlierSessionRestoresARegisteredFormatByItsName()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "clip-" + Guid.NewGuid());
+            ClipboardHelper.SaveToFile(Array.AsReadOnly(new[] { new DataClip(0xC0FF, "Search Tool Clip Format", new byte[] { 7, 8, 9 }) }), folder);
+
+            ClipboardHelper.Deserialize(folder);
+
+            var clip = ClipboardHelper.GetClipboard().Single();
+            Assert.Equal("Search Tool Clip Format", clip.FormatName);
+            Assert.Equal(new byte[] { 7, 8, 9 }, clip.Buffer);
+            Directory.Delete(folder, true);
+        }
     }
 }

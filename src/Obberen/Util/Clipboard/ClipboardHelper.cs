@@ -51,8 +51,9 @@ namespace Obberen.Util.Clipboard
 
                 Win32MemoryAPI.GlobalUnlock(handle);
                 // After SetClipboardData takes a handle, the system owns that memory, so the
-                // handle is not freed here.
-                Win32ClipboardAPI.SetClipboardData(c.Format, handle);
+                // handle is not freed here. A registered format's number differs from session to
+                // session, so it is looked up again by its name.
+                Win32ClipboardAPI.SetClipboardData(c.FormatName == "0" ? c.Format : Win32ClipboardAPI.RegisterClipboardFormat(c.FormatName), handle);
             }
 
             // Every successful OpenClipboard needs this call. Otherwise other programs cannot open
@@ -158,7 +159,7 @@ namespace Obberen.Util.Clipboard
                 // Only formats above 14 get their registered name looked up; the others keep "0".
                 if (format > 14)
                 {
-                    StringBuilder s = new StringBuilder();
+                    StringBuilder s = new StringBuilder(100);
                     if (Win32ClipboardAPI.GetClipboardFormatName(format, s, 100) > 0)
                     {
                         formatName = s.ToString();
@@ -186,9 +187,10 @@ namespace Obberen.Util.Clipboard
                     {
                         buffByte = new byte[0];
                     }
+                    Win32MemoryAPI.GlobalUnlock(handle);
 
-                    // SetClipboard restores by the numeric Format only; FormatName is not used
-                    // there.
+                    // SetClipboard restores a format by its FormatName where it has one, else by
+                    // the numeric Format.
                     dataClip = new DataClip(format, formatName, buffByte);
                     dataClip.FormatName = formatName;
                     clpData.Add(dataClip);

@@ -29,5 +29,8 @@ namespace Obberen.Util.Clipboard
 
         [DllImport("user32.dll", EntryPoint = "GetClipboardFormatNameW", CharSet = CharSet.Unicode)]
         public static extern int GetClipboardFormatName(uint format, StringBuilder formatName, int maxCount);
+
+        [DllImport("user32.dll", EntryPoint = "RegisterClipboardFormatW", CharSet = CharSet.Unicode)]
+        public static extern uint RegisterClipboardFormat(string format);
     }
 }
