@@ -46,5 +46,16 @@ namespace Obberen.Tests
             Assert.Equal(new byte[] { 7, 8, 9 }, clip.Buffer);
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void CopyThatFailsLeavesHotkeysOn()
+        {
+            HotkeyController.DisableHotkeys = false;
+
+            // stubs/win32 serves no keybd_event, so the key press that copies throws here.
+            Assert.Equal(string.Empty, ClipboardEx.CopyHighlighted());
+
+            Assert.False(HotkeyController.DisableHotkeys);
+        }
     }
 }

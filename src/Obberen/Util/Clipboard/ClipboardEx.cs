@@ -41,6 +41,7 @@ namespace Obberen.Util.Clipboard
       catch (Exception e)
       {
         CrashLog.WriteLog(e);
+        HotkeyController.DisableHotkeys = false;
         return string.Empty;
       }
     }
