@@ -53,7 +53,11 @@ namespace Obberen.Util
                 ms.Position = 0;
                 using (var zip = new GZipStream(ms, CompressionMode.Decompress))
                 {
-                    zip.Read(buffer, 0, buffer.Length);
+                    // One Read may return fewer bytes than asked for, so it is called until the
+                    // buffer is full or the data ends.
+                    int read = 0, count;
+                    while (read < buffer.Length && (count = zip.Read(buffer, read, buffer.Length - read)) > 0)
+                        read += count;
                 }
 
                 return Encoding.UTF8.GetString(buffer);
