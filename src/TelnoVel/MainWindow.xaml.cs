@@ -1057,6 +1057,10 @@ namespace TelnoVel
             }
             catch (Exception ex)
             {
+                // Without a message, the caller reports the failure: loadLastSaved then loads
+                // the default profile.
+                if (!showMessage)
+                    throw;
                 CrashLog.WriteLog(ex);
                 MessageBox.Show("Unable to load profile...", "", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
