@@ -106,9 +106,9 @@ namespace TelnoVel
             {
               var result = e.Result;
 
-              var str = Encoding.ASCII.GetString(e.Result);
+              var str = Encoding.UTF8.GetString(e.Result);
 
-              result = Encoding.ASCII.GetBytes(str);
+              result = Encoding.UTF8.GetBytes(str);
 
               RegistryManager.Write(dlState == DownloadState.Categories ? "Categories" : "Help", result);
             }

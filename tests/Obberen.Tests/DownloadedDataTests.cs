@@ -16,7 +16,7 @@ namespace Obberen.Tests
         static XDocument storeDownload(string setting, string file)
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nest", file);
-            RegistryManager.Write(setting, Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(File.ReadAllBytes(path))));
+            RegistryManager.Write(setting, Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(File.ReadAllBytes(path))));
             return XDocument.Load(path);
         }
 
