@@ -20,7 +20,7 @@ namespace TelnoVel
   public partial class Updater : Window
   {
     const string SOFTWARE_VERSION = "http://updates.example/nest/update.txt";
-    const string SOFTWARE_UPDATE = "http://updates.example/nest/Obberen Research Software Setup.exe";
+    const string SOFTWARE_UPDATE = "https://updates.example/nest/Obberen Research Software Setup.exe";
     const string CATEGORY_UPDATE = "http://updates.example/nest/categories.xml";
     const string HELP_UPDATE = "http://updates.example/nest/help.xml";
 
