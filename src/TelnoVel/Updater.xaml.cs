@@ -174,7 +174,9 @@ namespace TelnoVel
 
         if (shouldUpdate)
         {
-          tmpSoftwarePath = System.IO.Path.GetTempFileName() + ".exe";
+          var tmpFile = System.IO.Path.GetTempFileName();
+          tmpSoftwarePath = tmpFile + ".exe";
+          File.Move(tmpFile, tmpSoftwarePath);
 
           updateStatus("Downloading software update...");
 
