@@ -30,7 +30,7 @@ namespace TelnoVel
             using (var stream = new MemoryStream(dlFileData))
             using (var r = XmlReader.Create(stream))
             {
-                while (r.Read())
+                while (!r.EOF)
                 {
                     try
                     {

@@ -21,7 +21,7 @@ namespace Obberen.Core
       using (var stream = new MemoryStream(dlFileData))
       using (var r = XmlReader.Create(stream))
       {
-        while (r.Read())
+        while (!r.EOF)
         {
           try
           {
