@@ -15,12 +15,18 @@ namespace Obberen.Util
         /// </summary>
         public static object Read(string subkey, string name)
         {
-            return Registry.CurrentUser.CreateSubKey(subkey).GetValue(name);
+            using (var key = Registry.CurrentUser.CreateSubKey(subkey))
+            {
+                return key.GetValue(name);
+            }
         }
 
         public static object Read(string name)
         {
-            return Registry.CurrentUser.CreateSubKey(RegKey).GetValue(name);
+            using (var key = Registry.CurrentUser.CreateSubKey(RegKey))
+            {
+                return key.GetValue(name);
+            }
         }
 
         /// <summary>
@@ -28,17 +34,26 @@ namespace Obberen.Util
         /// </summary>
         public static T ReadT<T>(string name)
         {
-            return (T)Registry.CurrentUser.CreateSubKey(RegKey).GetValue(name);
+            using (var key = Registry.CurrentUser.CreateSubKey(RegKey))
+            {
+                return (T)key.GetValue(name);
+            }
         }
 
         public static void Write(string subkey, string name, object value)
         {
-            Registry.CurrentUser.CreateSubKey(subkey).SetValue(name, value);
+            using (var key = Registry.CurrentUser.CreateSubKey(subkey))
+            {
+                key.SetValue(name, value);
+            }
         }
 
         public static void Write(string name, object value)
         {
-            Registry.CurrentUser.CreateSubKey(RegKey).SetValue(name, value);
+            using (var key = Registry.CurrentUser.CreateSubKey(RegKey))
+            {
+                key.SetValue(name, value);
+            }
         }
 
         /// <summary>
@@ -46,12 +61,18 @@ namespace Obberen.Util
         /// </summary>
         public static void Delete(string subkey, string name)
         {
-            Registry.CurrentUser.CreateSubKey(subkey).DeleteValue(name);
+            using (var key = Registry.CurrentUser.CreateSubKey(subkey))
+            {
+                key.DeleteValue(name);
+            }
         }
 
         public static void Delete(string name)
         {
-            Registry.CurrentUser.CreateSubKey(RegKey).DeleteValue(name);
+            using (var key = Registry.CurrentUser.CreateSubKey(RegKey))
+            {
+                key.DeleteValue(name);
+            }
         }
     }
 }
