@@ -19,8 +19,9 @@ namespace Obberen.Util
             }
             catch
             {
-                mutex = new Mutex(false, "IC_Obberen");
-                return true;
+                bool createdNew;
+                mutex = new Mutex(false, "IC_Obberen", out createdNew);
+                return createdNew;
             }
         }
     }
