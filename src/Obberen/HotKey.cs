@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace Obberen
 {
@@ -100,7 +101,7 @@ namespace Obberen
             var lowerUrl = url.URL.ToLower();
             if (lowerUrl.Contains("%search%"))
             {
-              Process.Start(lowerUrl.Replace("%search%", Uri.EscapeDataString(txt ?? string.Empty)));
+              Process.Start(Regex.Replace(url.URL, "%search%", Uri.EscapeDataString(txt ?? string.Empty), RegexOptions.IgnoreCase));
             }
           }
           catch (Exception e)
