@@ -48,7 +48,7 @@ namespace TelnoVel
 
                     var len = reader.ReadInt32();
                     var urls = new List<HotkeyURL>();
-                    do
+                    while (len-- > 0)
                     {
                         var name2 = reader.ReadString();
                         var url = reader.ReadString();
@@ -56,7 +56,7 @@ namespace TelnoVel
                         var hurl = new HotkeyURL(name2, url);
                         urls.Add(hurl);
 
-                    } while (--len > 0);
+                    }
 
                     var hk = new HotKey(key, name, urls.ToArray());
 
