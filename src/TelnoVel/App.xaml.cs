@@ -26,7 +26,7 @@ namespace TelnoVel
                 foreach (var hWnd in hWnds) {
                     // The message number is private to this app; the running copy must recognise
                     // the same value to bring itself forward.
-                    User32.SendMessage(hWnd, 4432u, 0, 0);
+                    User32.SendMessage(hWnd, Constants.SSM_NORMALIZE, 0, 0);
                 }
                 System.Media.SystemSounds.Beep.Play();
                 // Exit here, before CrashLog.Init and the first-run setup, so a second launch

@@ -1011,7 +1011,7 @@ namespace TelnoVel
         /// </summary>
         private void loadLastSaved()
         {
-            string last = RegistryManager.Read("Software\\Obberen", "LastSaved") as string;
+            string last = RegistryManager.Read(RegistryManager.RegKey, "LastSaved") as string;
             bool loadDef = false;
             if (!string.IsNullOrEmpty(last) && File.Exists(last))
             {
@@ -1101,7 +1101,7 @@ namespace TelnoVel
             string loadFile = null;
             if (fileName == null)
             {
-                string[] fnl = FileHelpers.GetFilename(FileTypes.Open, "Obberen Hotkey (.sshk)|*.sshk", "Open Profile", false, string.Empty, null);
+                string[] fnl = FileHelpers.GetFilename(FileTypes.Open, Constants.ExtensionFilter, "Open Profile", false, string.Empty, null);
                 if(fnl != null)
                 {
                     loadFile = fnl[0];
@@ -1133,12 +1133,12 @@ namespace TelnoVel
 
         private void setLastSaved(string fn)
         {
-            RegistryManager.Write("Software\\Obberen", "LastSaved", fn);
+            RegistryManager.Write(RegistryManager.RegKey, "LastSaved", fn);
         }
 
         private void handleNew()
         {
-            string[] sl = FileHelpers.GetFilename(FileTypes.Save, "Obberen Hotkey (.sshk)|*.sshk", "Select Save Location", false, string.Empty, Constants.ProfileLocation);
+            string[] sl = FileHelpers.GetFilename(FileTypes.Save, Constants.ExtensionFilter, "Select Save Location", false, string.Empty, Constants.ProfileLocation);
             if (sl != null)
             {
                 lastSavedProfile = sl[0];
@@ -1356,7 +1356,7 @@ namespace TelnoVel
             string[] sl = null;
             try
             {
-                sl = FileHelpers.GetFilename(FileTypes.Save, "Obberen Hotkey (.sshk)|*.sshk", "Select Save Location", false, filename, Constants.ProfileLocation);
+                sl = FileHelpers.GetFilename(FileTypes.Save, Constants.ExtensionFilter, "Select Save Location", false, filename, Constants.ProfileLocation);
             }
             catch(Exception ex)
             {
@@ -1428,7 +1428,7 @@ namespace TelnoVel
         {
             // On this window message, the single MainWindow instance is restored. The message is
             // always reported as not handled and returns zero.
-            if (msg == 4432)
+            if (msg == Constants.SSM_NORMALIZE)
             {
                 Instance.WindowState = WindowState.Normal;
             }

@@ -33,7 +33,7 @@ namespace TelnoVel
       Software,
     }
 
-    DownloadState dlState = 0;
+    DownloadState dlState = DownloadState.Categories;
 
     string tmpSoftwarePath = null;
 

@@ -13,9 +13,9 @@ namespace Obberen.Util
         /// <summary>
         /// Presses or releases a virtual key as if typed on the keyboard.
         /// </summary>
-        public static void WriteKeyboard(byte key, bool down)
+        public static void WriteKeyboard(Keys key, bool down)
         {
-            keybd_event(key, 0, down ? 0 : KEYEVENTF_KEYUP, UIntPtr.Zero);
+            keybd_event((byte)key, 0, down ? 0 : KEYEVENTF_KEYUP, UIntPtr.Zero);
         }
 
         public static void WriteKeyboardChar(IntPtr hWnd, int ch)
