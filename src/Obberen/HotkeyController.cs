@@ -199,31 +199,26 @@ namespace Obberen
           if (DisableHotkeys)
             return;
 
-          using (var enumerator = HotKeys.GetEnumerator())
+          foreach (var hotkey in HotKeys)
           {
-            while (enumerator.MoveNext())
+            bool result = true;
+            if (downedKeys.Count != 2)
             {
-              var hotkey = enumerator.Current;
+              if (downedKeys[0] == Keys.Oemtilde || downedKeys[0] == Keys.Oem3)
+                e.Handled = true;
+            }
+            else
+            {
+              result = (downedKeys[0] == Keys.Oemtilde || downedKeys[0] == Keys.Oem3) && downedKeys[1] == hotkey.Key.RawKey;
 
-              bool result = true;
-              if (downedKeys.Count != 2)
+              if (result)
               {
-                if (downedKeys[0] == Keys.Oemtilde || downedKeys[0] == Keys.Oem3)
-                  e.Handled = true;
-              }
-              else
-              {
-                result = (downedKeys[0] == Keys.Oemtilde || downedKeys[0] == Keys.Oem3) && downedKeys[1] == hotkey.Key.RawKey;
-
-                if (result)
+                e.Handled = true;
+                instantSearchPointers.Add(() =>
                 {
-                  e.Handled = true;
-                  instantSearchPointers.Add(() =>
-                  {
-                    hotkey.Execute();
-                  });
-                  return;
-                }
+                  hotkey.Execute();
+                });
+                return;
               }
             }
           }

@@ -34,12 +34,8 @@ namespace Obberen.Util.Clipboard
             // OpenClipboard.
             EmptyClipboard();
 
-            var enumerator = clipData.GetEnumerator();
-
-            while (enumerator.MoveNext())
+            foreach (var c in clipData)
             {
-                var c = enumerator.Current;
-
                 IntPtr handle = Win32MemoryAPI.GlobalAlloc(0x2002, c.Size);
                 IntPtr buffer = Win32MemoryAPI.GlobalLock(handle);
                 // A zero-length clip skips the copy but is still handed to SetClipboardData, so
@@ -70,7 +66,6 @@ namespace Obberen.Util.Clipboard
         /// </summary>
         public static void SaveToFile(ReadOnlyCollection<DataClip> clipData, string clipName)
         {
-            var enumerator = clipData.GetEnumerator();
             int clipNumber = 0;
 
             if (Directory.Exists(clipName))
@@ -80,13 +75,13 @@ namespace Obberen.Util.Clipboard
 
             DirectoryInfo dirInfo = Directory.CreateDirectory(clipName);
 
-            while (enumerator.MoveNext())
+            foreach (var clip in clipData)
             {
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(DataClip));
 
                 using (StreamWriter sw = new StreamWriter(dirInfo.FullName + "\\" + clipNumber.ToString() + ".cli", false))
                 {
-                    xmlSerialize.Serialize(sw, enumerator.Current);
+                    xmlSerialize.Serialize(sw, clip);
                 }
 
                 clipNumber++;
