@@ -98,8 +98,7 @@ namespace Obberen
         {
           try
           {
-            var lowerUrl = url.URL.ToLower();
-            if (lowerUrl.Contains("%search%"))
+            if (url.URL.ToLower().Contains("%search%"))
             {
               Process.Start(Regex.Replace(url.URL, "%search%", Uri.EscapeDataString(txt ?? string.Empty), RegexOptions.IgnoreCase));
             }

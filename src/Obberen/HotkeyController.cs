@@ -81,14 +81,10 @@ namespace Obberen
             var name2 = reader.ReadString();
             var url = reader.ReadString();
 
-            var hurl = new HotkeyURL(name2, url);
-            urls.Add(hurl);
-
+            urls.Add(new HotkeyURL(name2, url));
           }
 
-          var hk = new HotKey(key, name, urls.ToArray());
-
-          HotKeys.Add(hk);
+          HotKeys.Add(new HotKey(key, name, urls.ToArray()));
         }
       }
     }
@@ -104,8 +100,7 @@ namespace Obberen
         var profileName = Path.GetFileNameWithoutExtension(savedFilename);
         var text = profileName + "\n" + Convert.ToBase64String(File.ReadAllBytes(tmp));
         var cText = StringCompressor.CompressString(text);
-        var ret = "---SSP---" + '\n' + cText + '\n' + "---SSP---";
-        return ret;
+        return "---SSP---" + '\n' + cText + '\n' + "---SSP---";
       }
       finally
       {
@@ -126,9 +121,7 @@ namespace Obberen
 
         var decompressed = StringCompressor.DecompressString(importCode);
 
-        var lines = decompressed.Split(new char[] { '\n' });
-
-        return lines;
+        return decompressed.Split(new char[] { '\n' });
       }
       catch (Exception e)
       {

@@ -438,7 +438,7 @@ namespace TelnoVel
                     // cbKeys was filled from Utilities.GetKeys() in initSettings. The combo index
                     // is used directly as an index into that same sequence, so both must keep the
                     // same order and length.
-                    System.Windows.Forms.Keys selectedKeys = Utilities.GetKeys().ToArray()[cbKeys.SelectedIndex];
+                    System.Windows.Forms.Keys selectedKeys = Utilities.GetKeys()[cbKeys.SelectedIndex];
                     HotKey hk = new HotKey(new NiceKey(selectedKeys), txtHotKeyName.Text, urls.ToArray());
                     hotKeyController.Add(hk);
                     saveProfile();
@@ -707,8 +707,7 @@ namespace TelnoVel
         private HotKey getHotkeyFromExpander(Expander expander)
         {
             DockPanel dp = (DockPanel)expander.Header;
-            HotKey hotkey = ((ExpanderHeader)dp.Tag).HotkeyInstance;
-            return hotkey;
+            return ((ExpanderHeader)dp.Tag).HotkeyInstance;
         }
 
         private void endEdit()
@@ -735,7 +734,7 @@ namespace TelnoVel
             }
 
             editingHotkey.Name = txtHotKeyName.Text;
-            editingHotkey.Key = new NiceKey(Utilities.GetKeys().ToArray()[cbKeys.SelectedIndex]);
+            editingHotkey.Key = new NiceKey(Utilities.GetKeys()[cbKeys.SelectedIndex]);
 
             {
                 List<HotkeyURL> urls = new List<HotkeyURL>();
@@ -1077,7 +1076,7 @@ namespace TelnoVel
             {
                 lastSavedProfile = Constants.DefaultProfileLocation;
                 hotKeyController.Load(Constants.DefaultProfileLocation);
-                lblLoadedProfile.Content = $"Default";
+                lblLoadedProfile.Content = "Default";
                 setLoadedProfile();
                 FileHistory.Push(Constants.DefaultProfileLocation);
                 refreshFileHistory();
@@ -1437,7 +1436,7 @@ namespace TelnoVel
 
         private void btnImportProfile_Click(object sender, RoutedEventArgs e)
         {
-            if(MessageBox.Show($"Are you sure you want to import a profile from your clipboard?", "", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
+            if(MessageBox.Show("Are you sure you want to import a profile from your clipboard?", "", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
             {
                 try
                 {

@@ -53,14 +53,10 @@ namespace TelnoVel
                         var name2 = reader.ReadString();
                         var url = reader.ReadString();
 
-                        var hurl = new HotkeyURL(name2, url);
-                        urls.Add(hurl);
-
+                        urls.Add(new HotkeyURL(name2, url));
                     }
 
-                    var hk = new HotKey(key, name, urls.ToArray());
-
-                    HotKeys.Add(hk);
+                    HotKeys.Add(new HotKey(key, name, urls.ToArray()));
                 }
             }
         }

@@ -78,13 +78,13 @@ namespace TelnoVel
       catch (Exception e)
       {
         CrashLog.WriteLog(e);
-        Dispatcher.Invoke((Action)Close);
+        Dispatcher.Invoke(Close);
       }
     }
 
     void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
     {
-      Dispatcher.Invoke((Action)(() =>
+      Dispatcher.Invoke(() =>
       {
         if (progress.IsIndeterminate)
         {
@@ -92,7 +92,7 @@ namespace TelnoVel
         }
 
         progress.Value = e.ProgressPercentage;
-      }));
+      });
     }
 
     void wc_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
@@ -104,17 +104,13 @@ namespace TelnoVel
           {
             if (e.Error == null)
             {
-              var result = e.Result;
-
-              var str = Encoding.UTF8.GetString(e.Result);
-
-              result = Encoding.UTF8.GetBytes(str);
+              var result = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(e.Result));
 
               RegistryManager.Write(dlState == DownloadState.Categories ? "Categories" : "Help", result);
             }
             else
             {
-              Dispatcher.Invoke((Action)Close);
+              Dispatcher.Invoke(Close);
               return;
             }
 
@@ -125,7 +121,7 @@ namespace TelnoVel
             }
             else
             {
-              Dispatcher.Invoke((Action)Close);
+              Dispatcher.Invoke(Close);
             }
             break;
           }
@@ -137,12 +133,12 @@ namespace TelnoVel
       if (e.Error != null)
       {
         CrashLog.WriteLog(e.Error);
-        Dispatcher.Invoke((Action)Close);
+        Dispatcher.Invoke(Close);
         return;
       }
 
       Process.Start(tmpSoftwarePath);
-      Dispatcher.Invoke((Action)Application.Current.Shutdown);
+      Dispatcher.Invoke(Application.Current.Shutdown);
     }
 
     void checkHelp()
@@ -156,7 +152,7 @@ namespace TelnoVel
       catch (Exception e)
       {
         CrashLog.WriteLog(e);
-        Dispatcher.Invoke((Action)Close);
+        Dispatcher.Invoke(Close);
       }
     }
 
@@ -165,14 +161,10 @@ namespace TelnoVel
       try
       {
         updateStatus("Checking for software update...");
-        var shouldUpdate = false;
-
         var newVersion = new Version(wc.DownloadString(SOFTWARE_VERSION));
-        var currentVersion = new Version(Assembly.GetExecutingAssembly().GetName().Version.ToString());
+        var currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
 
-        shouldUpdate = newVersion > currentVersion;
-
-        if (shouldUpdate)
+        if (newVersion > currentVersion)
         {
           var tmpFile = System.IO.Path.GetTempFileName();
           tmpSoftwarePath = tmpFile + ".exe";
@@ -187,7 +179,7 @@ namespace TelnoVel
           catch (Exception e)
           {
             CrashLog.WriteLog(e);
-            Dispatcher.Invoke((Action)Close);
+            Dispatcher.Invoke(Close);
           }
         }
         else
@@ -198,16 +190,16 @@ namespace TelnoVel
       catch (Exception e)
       {
         CrashLog.WriteLog(e);
-        Dispatcher.Invoke((Action)Close);
+        Dispatcher.Invoke(Close);
       }
     }
 
     private void updateStatus(string s)
     {
-      Dispatcher.Invoke((Action)(() =>
+      Dispatcher.Invoke(() =>
       {
         lblStatus.Content = s;
-      }));
+      });
     }
 
     public static void Check()

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using Obberen.Core;
 
 namespace Obberen.Core
 {
@@ -38,25 +37,21 @@ namespace Obberen.Core
               r.MoveToContent();
               XmlReader innerReader = r.ReadSubtree();
 
-              string inName;
-              string inURL;
               while (innerReader.Read())
               {
                 if (innerReader.Name == "Search")
                 {
                   innerReader.MoveToFirstAttribute();
-                  inName = innerReader.Value;
+                  var inName = innerReader.Value;
 
                   innerReader.MoveToNextAttribute();
-                  inURL = innerReader.Value;
+                  var inURL = innerReader.Value;
 
                   categories.Add(new HotkeyCategory(inName, inURL));
                 }
               }
 
-              var item = new SelectCategory(name, categories.ToArray(), iconText);
-
-              outCategories.Add(item);
+              outCategories.Add(new SelectCategory(name, categories.ToArray(), iconText));
             }
           }
           catch (Exception e)

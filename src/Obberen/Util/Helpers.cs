@@ -27,7 +27,7 @@ namespace Obberen.Util
             }
             // Symbols fall back to the enum name, so '+' would come out as "Oemplus"; the check
             // below overrides that.
-            if(!char.IsPunctuation(chars[0]) && !char.IsLetterOrDigit(chars[0]) && !char.IsPunctuation(chars[0]))
+            if(!char.IsPunctuation(chars[0]) && !char.IsLetterOrDigit(chars[0]))
             {
                 chars = key.ToString();
             }

@@ -42,7 +42,7 @@ namespace Obberen.Util.Clipboard
                 // its format stays listed.
                 if ((int)c.Size.ToUInt32() > 0)
                 {
-                    System.Runtime.InteropServices.Marshal.Copy(c.Buffer, 0, buffer, c.Buffer.GetLength(0));
+                    Marshal.Copy(c.Buffer, 0, buffer, c.Buffer.GetLength(0));
                 }
 
                 Win32MemoryAPI.GlobalUnlock(handle);
@@ -149,7 +149,6 @@ namespace Obberen.Util.Clipboard
             while ((format = Win32ClipboardAPI.EnumClipboardFormats(format)) != 0)
             {
                 string formatName = "0";
-                DataClip dataClip;
 
                 // Only formats above 14 get their registered name looked up; the others keep "0".
                 if (format > 14)
@@ -174,9 +173,7 @@ namespace Obberen.Util.Clipboard
                     {
                         buffByte = new byte[(int)size.ToUInt32()];
 
-                        int iSize = Convert.ToInt32(size.ToString());
-
-                        Marshal.Copy(buffer, buffByte, 0, iSize);
+                        Marshal.Copy(buffer, buffByte, 0, buffByte.Length);
                     }
                     else
                     {
@@ -186,9 +183,7 @@ namespace Obberen.Util.Clipboard
 
                     // SetClipboard restores a format by its FormatName where it has one, else by
                     // the numeric Format.
-                    dataClip = new DataClip(format, formatName, buffByte);
-                    dataClip.FormatName = formatName;
-                    clpData.Add(dataClip);
+                    clpData.Add(new DataClip(format, formatName, buffByte));
                 }
             }
 
