@@ -18,13 +18,13 @@ namespace Obberen
       get
       {
         string res = "";
-        bool first = false;
+        bool afterFirst = false;
         foreach (var url in URLs)
         {
-          if (first)
+          if (afterFirst)
             res += Environment.NewLine;
           res += url.Name;
-          first = true;
+          afterFirst = true;
         }
 
         return res;
@@ -36,13 +36,13 @@ namespace Obberen
       get
       {
         string res = "";
-        bool first = false;
+        bool afterFirst = false;
         foreach (var url in URLs)
         {
-          if (first)
+          if (afterFirst)
             res += Environment.NewLine;
           res += url.Name + ": " + url.URL;
-          first = true;
+          afterFirst = true;
         }
 
         return res;

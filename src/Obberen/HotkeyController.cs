@@ -78,10 +78,10 @@ namespace Obberen
           var urls = new List<HotkeyURL>();
           while (len-- > 0)
           {
-            var name2 = reader.ReadString();
+            var urlName = reader.ReadString();
             var url = reader.ReadString();
 
-            urls.Add(new HotkeyURL(name2, url));
+            urls.Add(new HotkeyURL(urlName, url));
           }
 
           HotKeys.Add(new HotKey(key, name, urls.ToArray()));

@@ -758,7 +758,7 @@ namespace TelnoVel
                 editingHotkey = null;
                 updateHotkeyView();
                 //Hack because wpf
-                Action emptyDelegate = new Action(() =>
+                Action afterRefresh = new Action(() =>
                 {
                     updateExpanders();
                     MessageBox.Show("Hotkey Updated.", "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -766,7 +766,7 @@ namespace TelnoVel
                 // This runs at Background priority, after the ItemsSource refresh has rebuilt the
                 // group expanders. Only then does updateExpanders find the new Expander instances
                 // to reopen.
-                this.Dispatcher.BeginInvoke(emptyDelegate, System.Windows.Threading.DispatcherPriority.Background);
+                this.Dispatcher.BeginInvoke(afterRefresh, System.Windows.Threading.DispatcherPriority.Background);
             }
            
 
@@ -959,8 +959,8 @@ namespace TelnoVel
         {
             if (lstCategorySelect.SelectedItem != null)
             {
-                SelectCategory hc = (SelectCategory)lstCategorySelect.SelectedItem;
-                var col = new ObservableCollection<HotkeyCategory>(hc.Categories);
+                SelectCategory sel = (SelectCategory)lstCategorySelect.SelectedItem;
+                var col = new ObservableCollection<HotkeyCategory>(sel.Categories);
                 col.Insert(0, new HotkeyCategory("Add All", string.Empty));
                 if(lstSiteSelect.ItemsSource is List<HotkeyCategory>)
                 {
@@ -969,7 +969,7 @@ namespace TelnoVel
                 lstSiteSelect.ItemsSource = col;
                 if (editingHotkey == null)
                 {
-                    txtHotKeyName.Text = hc.Name;
+                    txtHotKeyName.Text = sel.Name;
                 }
             }
         }
@@ -1070,7 +1070,7 @@ namespace TelnoVel
             lstProfiles.ItemsSource = FileHistory.History;
         }
 
-        private void loadDefault(bool throwError = false)
+        private void loadDefault(bool showError = false)
         {
             try
             {
@@ -1084,7 +1084,7 @@ namespace TelnoVel
             catch (Exception ex)
             {
                 CrashLog.WriteLog(ex);
-                if (throwError)
+                if (showError)
                     MessageBox.Show("Failed to load default profile... The file may be corrupted.", "", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             setLoadedProfile();
@@ -1224,12 +1224,12 @@ namespace TelnoVel
             }
         }
 
-        private void handleCollaspe(bool p)
+        private void handleCollaspe(bool expand)
         {
             var expanders = this.FindVisualChildren<Expander>(lstHotkeys);
             foreach (var expander in expanders)
             {
-                expander.IsExpanded = p;
+                expander.IsExpanded = expand;
             }
         }
 

@@ -50,10 +50,10 @@ namespace TelnoVel
                     var urls = new List<HotkeyURL>();
                     while (len-- > 0)
                     {
-                        var name2 = reader.ReadString();
+                        var urlName = reader.ReadString();
                         var url = reader.ReadString();
 
-                        urls.Add(new HotkeyURL(name2, url));
+                        urls.Add(new HotkeyURL(urlName, url));
                     }
 
                     HotKeys.Add(new HotKey(key, name, urls.ToArray()));
@@ -76,13 +76,13 @@ namespace TelnoVel
             return dlg.ShowDialog().Value;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void btnImport_Click(object sender, RoutedEventArgs e)
         {
             selectedAnswer = true;
             DialogResult = true;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             selectedAnswer = true;
             DialogResult = false;

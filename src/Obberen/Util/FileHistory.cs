@@ -43,7 +43,7 @@ namespace Obberen.Util
                 }
             }
 
-            bool profilesFound = false;
+            bool profilesMissing = false;
             // fileSync stops Load and Save from using the history file at the same moment.
             lock (fileSync)
             {
@@ -64,7 +64,7 @@ namespace Obberen.Util
                             else
                             {
                                 // Set when a listed path no longer exists.
-                                profilesFound = true;
+                                profilesMissing = true;
                             }
                         }
                     }
@@ -76,7 +76,7 @@ namespace Obberen.Util
                     throw new InvalidOperationException("Unable to read profile history.");
                 }
             }
-            if (profilesFound)
+            if (profilesMissing)
             {
                 // Thrown after the loop, so History already holds every profile that was found.
                 throw new FileNotFoundException("Some history profiles are not found and have been removed from history.");
